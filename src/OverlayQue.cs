@@ -1,0 +1,64 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public static class OverlayQue 
+{
+	class OverlayIInfo
+	{
+		public string name;
+		public object param;
+
+		public OverlayIInfo(string _name, object _param)
+		{
+			name = _name;
+			param = _param;
+		}
+	}
+
+	public static bool isOpenedOverlay = false;
+	private static List<OverlayIInfo> overlayInfos = new List<OverlayIInfo>();
+
+	public static event Action<bool, string> onOverlayAction;
+
+	public static bool available = true;
+	
+	public static void ResetOverlays()
+	{
+		overlayInfos = new List<OverlayIInfo>();
+    }
+
+	public static void Add(string overlayName, object param = null)
+	{
+		overlayInfos.Add(new OverlayIInfo(overlayName, param));
+	}
+
+	public static void CloseOverlay(string overlayName)
+	{
+		overlayInfos.RemoveAt(0);
+		
+		isOpenedOverlay = false;
+
+		Scene.CloseOverlay(overlayName);
+	}
+
+	public static void Process()
+	{
+		if(available == false)
+			return;
+
+		if(isOpenedOverlay)
+			return;
+
+		if(overlayInfos.Count > 0)
+		{
+			if(onOverlayAction != null)
+			{
+				onOverlayAction(true, overlayInfos[0].name);
+			}
+
+			Scene.ShowOverlay(overlayInfos[0].name, overlayInfos[0].param);
+			isOpenedOverlay = true;
+		}
+	}
+}
