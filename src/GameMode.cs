@@ -3,7 +3,10 @@ using UnityEngine;
 public enum GameType
 {
 	TRIANGLE = 0,
-	HEXA
+	HEXA,
+	SQUARE,
+	// The triangle mode's second name: its placement rules run under it.
+	TANGRAM_ORIGIN = TRIANGLE
 }
 
 public static class GameMode

@@ -212,7 +212,7 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 		DataContainer.Data.userdata.SaveContext();
 		Scene.QueuePopup("HavingFunPopup", null, delegate(object rateType) 
 		{
-			if ((RateType)rateType == RateType.YES)
+			if ((RateType)rateType == RateType.LOVE)
 			{
 				 Scene.QueuePopup("RatePopup", null, delegate(object close)
 				{
