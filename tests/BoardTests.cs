@@ -14,4 +14,11 @@ public class BoardTests
         Assert.Equal(7, coordinate.PuzzleToIndex(point));
         Assert.Equal(point, coordinate.WorldToPuzzle(coordinate.PuzzleToWorld(point)));
     }
+
+    [Fact]
+    public void PackageListOpensThroughTheHost()
+    {
+        Game.Start();
+        Assert.Equal("Basic", Scene.CurrentScene().GetComponent<PackageSceneHandler>().title1.text);
+    }
 }
