@@ -175,7 +175,6 @@ public class EditGenerator
         isFake = _isFake;
         fakeCount = _fakeCount;
         blockCount = _blockCount;
-        isReverse = false;
         isUpdate = _isUpdate;
         overlapBlockCount = _overlapBlockCount;
         
@@ -193,6 +192,7 @@ public class EditGenerator
 
         for (int i = 0; i < _levelCount; i++)
         {
+            isReverse = false;
             InitMaxBoard();
             for (int j = 0; j < blockCount; j++)
             {

@@ -168,6 +168,7 @@ namespace UnityEngine
                 Propagate(false);
             }
             destroyed = true;
+            components.ForEach(component => component.destroyed = true);
             live.Remove(this);
             foreach (Transform child in transform.children.ToArray())
             {
