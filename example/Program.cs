@@ -278,8 +278,12 @@ public static class Host
     {
         int dot = name.LastIndexOf('.');
         Type type = Type(name.Substring(0, dot));
-        MethodInfo method = type.GetMethods().First(item => item.Name == name.Substring(dot + 1)
+        MethodInfo method = type.GetMethods().FirstOrDefault(item => item.Name == name.Substring(dot + 1)
             && item.GetParameters().Count(parameter => !parameter.IsOptional) <= args.Length && item.GetParameters().Length >= args.Length);
+        if (method == null)
+        {
+            throw new ArgumentException("No method " + name + " taking " + args.Length + " arguments");
+        }
         ParameterInfo[] parameters = method.GetParameters();
         object[] values = parameters.Select((parameter, i) => i < args.Length ? Convert(args[i], parameter.ParameterType) : parameter.DefaultValue).ToArray();
         object target = null;
@@ -301,7 +305,12 @@ public static class Host
 
     static Type Type(string name)
     {
-        return game.GetTypes().First(item => item.Name == name);
+        Type type = game.GetTypes().FirstOrDefault(item => item.Name == name);
+        if (type == null)
+        {
+            throw new ArgumentException("No type " + name);
+        }
+        return type;
     }
 
     class Member
