@@ -7,7 +7,6 @@ namespace Holoville.HOTween
 {
     public enum EaseType
     {
-        Linear,
         EaseInBack,
         EaseOutBack
     }

@@ -382,7 +382,6 @@ namespace UnityEngine
                 behaviour.Call("Update");
             }
             Time.time += Time.deltaTime;
-            Time.frameCount++;
         }
     }
 
@@ -510,13 +509,11 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
+    // Particles are not drawn here.
     public class ParticleSystem : Component
     {
-        public bool isPlaying;
-
         public void Play()
         {
-            isPlaying = true;
         }
     }
 
@@ -538,7 +535,6 @@ namespace UnityEngine
     {
         public static float deltaTime = 1f / 30f;
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Random
