@@ -125,7 +125,7 @@ public static class Host
                 Scene.QueuePopup(arg, Param(arg, words.Skip(2).FirstOrDefault()), result => Console.WriteLine("{0} closed: {1}", arg, Show(result)));
                 break;
             case "close":
-                Scene.ClosePopup(arg, Param(arg, words.Skip(2).FirstOrDefault()));
+                Scene.ClosePopup(arg, Convert(words.Skip(2).FirstOrDefault(), typeof(object)));
                 break;
             case "tap":
                 int number;
@@ -325,7 +325,7 @@ public static class Host
 
     static Member Find(Type type, string name)
     {
-        BindingFlags flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;
+        BindingFlags flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
         Member member = new Member { fieldInfo = type.GetField(name, flags), propertyInfo = type.GetProperty(name, flags) };
         if (member.fieldInfo == null && member.propertyInfo == null)
         {

@@ -60,7 +60,11 @@ public class Scene : SingletonMonoBehaviour<Scene>
     {
         if (Instance.scene != null)
         {
-            Handler<IGameScene>(Instance.scene)?.OnLeaveScene();
+            IGameScene leaving = Handler<IGameScene>(Instance.scene);
+            if (leaving != null)
+            {
+                leaving.OnLeaveScene();
+            }
             Show(Instance.scene, false);
         }
         Instance.scene = Open(new Screen { name = name, param = param });
@@ -91,7 +95,11 @@ public class Scene : SingletonMonoBehaviour<Scene>
         }
         Screen popup = Instance.popups[0];
         Instance.popups.RemoveAt(0);
-        Handler<IPopupWnd>(popup)?.OnLeavePopup();
+        IPopupWnd handler = Handler<IPopupWnd>(popup);
+        if (handler != null)
+        {
+            handler.OnLeavePopup();
+        }
         Show(popup, false);
         if (popup.callback != null)
         {

@@ -21,7 +21,7 @@ namespace BMCommon
     {
         static readonly Dictionary<tk2dBaseSprite, Color> fading = new Dictionary<tk2dBaseSprite, Color>();
 
-        // The sprite fades in and out until stopped; stopping restores its color.
+        // Starting only keeps the sprite's color; stopping gives it back.
         public static void StartFadeInOutAnimation(tk2dBaseSprite sprite, float duration)
         {
             if (!fading.ContainsKey(sprite))

@@ -20,9 +20,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public class AccessToken
@@ -69,7 +67,6 @@ namespace Facebook.Unity
             if (query.StartsWith("me") && IsLoggedIn)
             {
                 answer["id"] = AccessToken.CurrentAccessToken.UserId;
-                answer["first_name"] = Environment.UserName;
             }
             else
             {

@@ -70,10 +70,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -293,7 +289,6 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return parent == null ? localPosition : parent.position + localPosition; }
-            set { localPosition = parent == null ? value : value - parent.position; }
         }
 
         public Vector3 InverseTransformPoint(Vector3 position)
@@ -434,9 +429,6 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
         public float w;
 
         public static Quaternion identity { get { return new Quaternion { w = 1f }; } }

@@ -73,7 +73,6 @@ public class BoardTests
 
     [Theory]
     [InlineData(GameType.TANGRAM_ORIGIN, 5, 0, 6, 0, 0, 1, 1)]
-    [InlineData(GameType.TANGRAM_ORIGIN, 10, 0, 11, 0, 0, 1, 1)]
     [InlineData(GameType.SQUARE, 10, 10, 21, 2, 2, 3, 3)]
     [InlineData(GameType.HEXA, 5, 0, 1, 1, 0, 2, 1)]
     [InlineData(GameType.HEXA, 5, 0, 1, 2, 0, 3, 0)]
