@@ -356,13 +356,13 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd
 
     /// <summary>
     /// Before the reveal, Escape closes with no reward and nothing recorded. After it, Escape
-    /// claims the plain amount.
+    /// claims the plain amount, unless a claim has already hidden the buttons.
     /// </summary>
     void OnEscape()
     {
         if (isGet == false)
             Scene.ClosePopup("DailyRewardPopup");
-        else
+        else if (btnRoot.gameObject.activeSelf)
             OnClickOK();
     }
 

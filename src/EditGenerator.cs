@@ -136,7 +136,7 @@ public class EditGenerator
             // exceed.
             vacancyPermitCount = VacancyGroup(board).Count;
             InitBlockCountGroup();
-            isSucceeded = SetRandomLevel(false);
+            isSucceeded = SetRandomLevel(false) && !IsTwoEqualsBlock();
 
             if (isSucceeded)
             {
@@ -190,6 +190,7 @@ public class EditGenerator
             return;
         }
 
+        int fail = 0;
         for (int i = 0; i < _levelCount; i++)
         {
             isReverse = false;
@@ -203,7 +204,18 @@ public class EditGenerator
             // The large board starts as one empty region, and the leftover space must stay that
             // way.
             vacancyPermitCount = 1;
-            SetRandomLevel(true);
+            if (!SetRandomLevel(true) || IsTwoEqualsBlock())
+            {
+                // As in GeneratorLevel, a failed attempt retries the same slot, up to 100 failures
+                // in all.
+                fail++;
+                i--;
+                if (fail > 100)
+                {
+                    break;
+                }
+                continue;
+            }
             copyBoard = Copy(board);
 
             // Sentinels for the bounding box of the occupied cells.

@@ -74,6 +74,14 @@ public static class FacebookSync
 
                 FB.API("me?fields=id,first_name,last_name,picture", HttpMethod.GET, delegate(IGraphResult meResponse)
                 {
+                    if (!string.IsNullOrEmpty(meResponse.Error))
+                    {
+                        if (_callback != null)
+                        {
+                            _callback(false);
+                        }
+                        return;
+                    }
                     MyInfo myInfo = JsonFx.Json.JsonReader.Deserialize<MyInfo>(meResponse.RawResult);
 
                     // 회원가입

@@ -39,6 +39,11 @@ public static class OverlayQue
 		
 		isOpenedOverlay = false;
 
+		if(onOverlayAction != null)
+		{
+			onOverlayAction(false, overlayName);
+		}
+
 		Scene.CloseOverlay(overlayName);
 	}
 

@@ -9,7 +9,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SaveInfo( System.Action<SYNC_MESSAGE> callback = null )
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (AccessToken.CurrentAccessToken == null || string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
         {
             if( callback != null ) { callback( SYNC_MESSAGE.SAVEFAIL ); }
             return;
@@ -155,7 +155,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SyncInfo(System.Action<SYNC_MESSAGE> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (AccessToken.CurrentAccessToken == null || string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
         {
             if( callback != null ) { callback( SYNC_MESSAGE.LOADFAIL ); }
             return;
@@ -197,7 +197,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SyncInfo(List<PlayerScore> scores, System.Action<SYNC_MESSAGE> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (AccessToken.CurrentAccessToken == null || string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
         {
             if( callback != null ) { callback( SYNC_MESSAGE.LOADFAIL ); }
             return;
@@ -221,7 +221,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void GetScores(System.Action<List<PlayerScore>> callback)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (AccessToken.CurrentAccessToken == null || string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
         {
             if( callback != null ) { callback( null ); }
             return;
@@ -332,6 +332,8 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
                 string[] packageData = _packages[ix].Split('_');
 
                 int _index = System.Array.FindIndex( DataContainer<Data.Root>.Data.packages, (item) => item.name.Equals(packageData[0]));
+                if (_index < 0)
+                    continue;
                 int hexValue = Convert.ToInt32(packageData[1]);
                 string _bits = string.Format("{0:0000000}",Convert.ToInt32(Convert.ToString(hexValue, 2)));
                 
@@ -361,7 +363,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
                 // Level Index까지 얼마나 열렸는지 체크
                 int _openLevelIndex = Convert.ToInt32(packageData[2]);
                 Data.Level[] levels = DataContainer<Data.Root>.Data.packages[_index].levels;
-                for(int jx = 0; jx < _openLevelIndex; ++jx)
+                for(int jx = 0; jx < _openLevelIndex && jx < levels.Length; ++jx)
                 {
                     levels[jx].record.locked = false;
                     levels[jx].record.isClear = true;

@@ -64,7 +64,7 @@ public class tk2dUIChildColorUpDown : MonoBehaviour
 		{
 			ColorTextMesh colorTextMesh = new ColorTextMesh();
 			colorTextMesh.textMesh = textMesh;
-			colorTextMesh.upColor = textMesh.color;
+			colorTextMesh.upColor = textMesh.GetComponent<Renderer>().material.color;
 			this.textMeshs.Add(colorTextMesh);
 		}
 	}

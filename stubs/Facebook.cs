@@ -16,6 +16,7 @@ namespace Facebook.Unity
     public interface IGraphResult
     {
         string RawResult { get; }
+        string Error { get; }
     }
 
     public enum HttpMethod
@@ -32,7 +33,8 @@ namespace Facebook.Unity
 
         public string UserId { get; private set; }
 
-        public static AccessToken CurrentAccessToken { get; internal set; } = new AccessToken(string.Empty);
+        // No token while signed out.
+        public static AccessToken CurrentAccessToken { get; internal set; }
     }
 
     public static class FB
@@ -40,11 +42,12 @@ namespace Facebook.Unity
         class Result : ILoginResult, IGraphResult
         {
             public string RawResult { get; set; }
+            public string Error { get; set; }
         }
 
         public static bool IsLoggedIn
         {
-            get { return !string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId); }
+            get { return AccessToken.CurrentAccessToken != null; }
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
@@ -58,7 +61,7 @@ namespace Facebook.Unity
 
         public static void LogOut()
         {
-            AccessToken.CurrentAccessToken = new AccessToken(string.Empty);
+            AccessToken.CurrentAccessToken = null;
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
@@ -72,7 +75,9 @@ namespace Facebook.Unity
             {
                 answer["error"] = "not signed in";
             }
-            callback(new Result { RawResult = JsonFx.Json.JsonWriter.Serialize(answer) });
+            string error;
+            answer.TryGetValue("error", out error);
+            callback(new Result { RawResult = JsonFx.Json.JsonWriter.Serialize(answer), Error = error });
         }
     }
 }

@@ -159,6 +159,17 @@ public class EditorTests : IDisposable
     }
 
     [Fact]
+    public void FailedOrRepetitiveLevelsAreRetriedAndNeverSaved()
+    {
+        editor.GeneratorLevel("edit", 3, 4, 4, 4, 4, 2, 2, 8, 0, false, false, false, 0, false, null, false, false);
+        Assert.False(File.Exists(PathOf("edit")));
+        editor.RandomGeneratorLevel("edit", 1, 60, 60, 2, false, 0, 999, false);
+        Assert.Empty(Read("edit"));
+        editor.RandomGeneratorLevel("edit", 1, 2, 2, 3, false, 0, 0, false);
+        Assert.Empty(Read("edit"));
+    }
+
+    [Fact]
     public void ChangeLevelAndDeleteRenumberTheLevels()
     {
         Write("edit", Level(1), Level(2), Level(3), Level(4));

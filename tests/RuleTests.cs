@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -164,6 +165,9 @@ public class RuleTests
     public void NoticesShowOneAtATimeUntilClosed()
     {
         Game.Start();
+        List<string> actions = new List<string>();
+        Action<bool, string> listener = (open, name) => actions.Add(open + " " + name);
+        OverlayQue.onOverlayAction += listener;
         QuestReporter.Tutorial();
         QuestReporter.TouchQuest();
         EngineLoop.RunFrame();
@@ -173,6 +177,8 @@ public class RuleTests
         Assert.Empty(Scene.Overlays);
         EngineLoop.RunFrame();
         Assert.Equal(new object[] { "Quest", 1 }, (object[])Assert.Single(Scene.Overlays).param);
+        OverlayQue.onOverlayAction -= listener;
+        Assert.Equal(new[] { "True QuestNoticeOverlay", "False QuestNoticeOverlay", "True QuestNoticeOverlay" }, actions);
     }
 
     [Theory]
@@ -248,7 +254,8 @@ public class RuleTests
         sprite.color = own[0];
         hidden.color = own[1];
         text.color = own[2];
-        mesh.color = own[3];
+        mesh.color = own[0];
+        material.color = own[3];
         EngineLoop.RunFrame();
         button.GetComponent<tk2dUIItem>().Press();
         Assert.Equal(Enumerable.Repeat(down, 4), new[] { sprite.color, hidden.color, text.color, material.color });

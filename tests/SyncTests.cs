@@ -160,7 +160,7 @@ public class SyncTests : IDisposable
         PlayerScore score = new PlayerScore();
         score.fields.Add("questData", "8,14,1,2,2,8,9");
         score.fields.Add("purchaseItem", "adfree,package_iap1,");
-        score.fields.Add("packageData", "basic2_96_2,iap1_1_0,basic1_127_5");
+        score.fields.Add("packageData", "basic2_96_2,gone_1_0,iap1_1_0,basic1_127_6");
         List<PlayerScore> scores = new List<PlayerScore> { score };
 
         PlaytomicLeaderboard leaderboard = SingletonMonoBehaviour<PlaytomicLeaderboard>.Instance;
