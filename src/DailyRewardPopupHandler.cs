@@ -182,16 +182,16 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd
     /// <summary>
     /// Draws items at random until the input is empty, so the caller's list is always left empty.
     /// </summary>
-    List<T> ShuppleList<T>(List<T> suppleTarget)
+    List<T> ShuffleList<T>(List<T> shuffleTarget)
     {
-        List<T> shuppleList = new List<T>();
-        while (suppleTarget.Count > 0)
+        List<T> shuffled = new List<T>();
+        while (shuffleTarget.Count > 0)
         {
-            int index = UnityEngine.Random.Range(0, suppleTarget.Count);
-            shuppleList.Add(suppleTarget[index]);
-            suppleTarget.RemoveAt(index);
+            int index = UnityEngine.Random.Range(0, shuffleTarget.Count);
+            shuffled.Add(shuffleTarget[index]);
+            shuffleTarget.RemoveAt(index);
         }
-        return shuppleList;
+        return shuffled;
     }
 
     List<int> GetReward(int index)
@@ -219,7 +219,7 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd
         // The shuffle decides what the unpicked boxes show. The swap below moves the rolled amount
         // into the chosen slot, so odds do not depend on which box is clicked. Example: [10,5,7]
         // with index 0 and reward 7 becomes [7,5,10].
-        rewardCountSet = ShuppleList(rewardCountSet);
+        rewardCountSet = ShuffleList(rewardCountSet);
 
         if (rewardCountSet[index] != reward)
         {

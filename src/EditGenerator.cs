@@ -117,9 +117,9 @@ public class EditGenerator
             bool isSucceeded = false;
             if (isCustomBoard)
             {
-                if (!CostomInit())
+                if (!CustomInit())
                 {
-                    // A failed Init/CostomInit skips the slot without retrying or counting as a
+                    // A failed Init/CustomInit skips the slot without retrying or counting as a
                     // failure, so fewer levels than requested can be produced.
                     continue;
                 }
@@ -325,7 +325,7 @@ public class EditGenerator
                             }
                         }
                     }
-                    points = ShuppleList(points);
+                    points = ShuffleList(points);
 
                     for (int j = 0; j < points.Count; j++)
                     {
@@ -378,7 +378,7 @@ public class EditGenerator
                     }
 
                     bool isFind = false;
-                    selectBlock = ShuppleList(selectBlock);
+                    selectBlock = ShuffleList(selectBlock);
                     for (int a = 0; a < selectBlock.Count; a++)
                     {
                         List<Point> neighbors = GetNeighborPoints(selectBlock[a]);
@@ -471,7 +471,7 @@ public class EditGenerator
         return neighbors;
     }
 
-    private bool CostomInit()
+    private bool CustomInit()
     {
         blockCountGroup.Clear();
 
@@ -599,7 +599,7 @@ public class EditGenerator
 
         // The shuffle keeps the first entries, which are adjusted most often, from always being
         // placed first.
-        blockCountGroup = ShuppleList(blockCountGroup);
+        blockCountGroup = ShuffleList(blockCountGroup);
     }
 
     /// <summary>
@@ -614,11 +614,11 @@ public class EditGenerator
         byte[][] source;
         if (_board == null)
         {
-            source = Copy2(ConvertLevel());
+            source = Copy(ConvertLevel());
         }
         else
         {
-            source = Copy2(_board);
+            source = Copy(_board);
         }
 
         for (int i = 0; i < source.GetLength(0); i++)
@@ -788,7 +788,7 @@ public class EditGenerator
         return result;
     }
 
-    byte[][] Copy2(byte[][] _copyBoard)
+    byte[][] Copy(byte[][] _copyBoard)
     {
         byte[][] result = new byte[_copyBoard.GetLength(0)][];
 
@@ -807,14 +807,14 @@ public class EditGenerator
     /// Uniform random permutation. The input list is emptied, so callers must use the returned
     /// list.
     /// </summary>
-    private List<T> ShuppleList<T>(List<T> suppleTarget)
+    private List<T> ShuffleList<T>(List<T> shuffleTarget)
     {
         List<T> ret = new List<T>();
-        while (suppleTarget.Count > 0)
+        while (shuffleTarget.Count > 0)
         {
-            int index = Random.Range(0, suppleTarget.Count);
-            ret.Add(suppleTarget[index]);
-            suppleTarget.RemoveAt(index);
+            int index = Random.Range(0, shuffleTarget.Count);
+            ret.Add(shuffleTarget[index]);
+            shuffleTarget.RemoveAt(index);
         }
         return ret;
     }
@@ -932,7 +932,7 @@ public class EditGenerator
         {
             _indexes.Add(levels[index].index[i]);
         }
-        levels[index].index = ShuppleList(_indexes).ToArray();
+        levels[index].index = ShuffleList(_indexes).ToArray();
 
         // Uses isRotate left over from the last generation call, not a parameter.
         if (isRotate)
@@ -1104,7 +1104,7 @@ public class EditGenerator
         }
         // index is a random order of the pieces. rotateIndex gives each piece one of 6 values,
         // 0..5.
-        result.index = ShuppleList(_indexes).ToArray();
+        result.index = ShuffleList(_indexes).ToArray();
 
         if (isRotate)
         {
@@ -1154,10 +1154,10 @@ public class EditGenerator
     /// </summary>
     private byte[][] ConvertLevel()
     {
-        byte[][] arrays1 = new byte[blockCount][];
+        byte[][] pieces = new byte[blockCount][];
         if (isFake)
         {
-            arrays1 = new byte[blockCount + fakeCount][];
+            pieces = new byte[blockCount + fakeCount][];
         }
 
         for (int k = 0; k < blockCount; k++)
@@ -1173,10 +1173,10 @@ public class EditGenerator
                     }
                 }
             }
-            arrays1[k] = new byte[source.Count];
+            pieces[k] = new byte[source.Count];
             for (int j = 0; j < source.Count; j++)
             {
-                arrays1[k][j] = (byte)((byte)source[j].x + ((byte)source[j].y * width));
+                pieces[k][j] = (byte)((byte)source[j].x + ((byte)source[j].y * width));
             }
         }
 
@@ -1196,14 +1196,14 @@ public class EditGenerator
                         }
                     }
                 }
-                arrays1[k] = new byte[source.Count];
+                pieces[k] = new byte[source.Count];
                 for (int j = 0; j < source.Count; j++)
                 {
-                    arrays1[k][j] = (byte)((byte)source[j].x + ((byte)source[j].y * width));
+                    pieces[k][j] = (byte)((byte)source[j].x + ((byte)source[j].y * width));
                 }
             }
         }
-        return arrays1;
+        return pieces;
     }
 
     private enum Direction
@@ -1247,7 +1247,7 @@ public class EditGenerator
                 Direction.R,
             };
 
-            List<Direction> _d = ShuppleList(d);
+            List<Direction> _d = ShuffleList(d);
             bool find = false;
             for (int k = 0; k < _d.Count; k++)
             {

@@ -4,12 +4,12 @@ using System.Collections.Generic;
 
 public static class OverlayQue 
 {
-	class OverlayIInfo
+	class OverlayInfo
 	{
 		public string name;
 		public object param;
 
-		public OverlayIInfo(string _name, object _param)
+		public OverlayInfo(string _name, object _param)
 		{
 			name = _name;
 			param = _param;
@@ -17,7 +17,7 @@ public static class OverlayQue
 	}
 
 	public static bool isOpenedOverlay = false;
-	private static List<OverlayIInfo> overlayInfos = new List<OverlayIInfo>();
+	private static List<OverlayInfo> overlayInfos = new List<OverlayInfo>();
 
 	public static event Action<bool, string> onOverlayAction;
 
@@ -25,12 +25,12 @@ public static class OverlayQue
 	
 	public static void ResetOverlays()
 	{
-		overlayInfos = new List<OverlayIInfo>();
+		overlayInfos = new List<OverlayInfo>();
     }
 
 	public static void Add(string overlayName, object param = null)
 	{
-		overlayInfos.Add(new OverlayIInfo(overlayName, param));
+		overlayInfos.Add(new OverlayInfo(overlayName, param));
 	}
 
 	public static void CloseOverlay(string overlayName)

@@ -267,8 +267,8 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
 			for(int jx = 0; jx < _tempString.Length && jx < quests.Length; ++jx)
             {
-                int hexValue = Convert.ToInt32(_tempString[jx]);
-                string _bits = string.Format("{0:0000}",Convert.ToInt32(Convert.ToString(hexValue, 2)));
+                int bitValue = Convert.ToInt32(_tempString[jx]);
+                string _bits = string.Format("{0:0000}",Convert.ToInt32(Convert.ToString(bitValue, 2)));
                 bool isClear = (_bits[0] == '1');
                 bool isReward = (_bits[1] == '1');
                 bool isAnim = (_bits[2] == '1');
@@ -334,8 +334,8 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
                 int _index = System.Array.FindIndex( DataContainer<Data.Root>.Data.packages, (item) => item.name.Equals(packageData[0]));
                 if (_index < 0)
                     continue;
-                int hexValue = Convert.ToInt32(packageData[1]);
-                string _bits = string.Format("{0:0000000}",Convert.ToInt32(Convert.ToString(hexValue, 2)));
+                int bitValue = Convert.ToInt32(packageData[1]);
+                string _bits = string.Format("{0:0000000}",Convert.ToInt32(Convert.ToString(bitValue, 2)));
                 
                 // Clear 여부
                 DataContainer<Data.Root>.Data.packages[_index].record.isClear = (_bits[0] == '1');
