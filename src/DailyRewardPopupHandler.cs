@@ -161,22 +161,19 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd
     void OnClickBox1()
     {
         BMSoundHelper.Play("se_btnclick", false, 1.0f);
-        int index = 0;
-        StartCoroutine(coSelectAnimation(index));
+        StartCoroutine(coSelectAnimation(0));
     }
 
     void OnClickBox2()
     {
         BMSoundHelper.Play("se_btnclick", false, 1.0f);
-        int index = 1;
-        StartCoroutine(coSelectAnimation(index));
+        StartCoroutine(coSelectAnimation(1));
     }
 
     void OnClickBox3()
     {
         BMSoundHelper.Play("se_btnclick", false, 1.0f);
-        int index = 2;
-        StartCoroutine(coSelectAnimation(index));
+        StartCoroutine(coSelectAnimation(2));
     }
 
     /// <summary>

@@ -251,7 +251,7 @@ public class EditGenerator
             // Cropping moves the origin by (x1, y1). When x1 + y1 is odd, every cell's triangle
             // orientation flips relative to the (x + y) parity, so isReverse records this and
             // neighbour lookups on the cropped board stay consistent.
-            isReverse = ((x1 + y1) % 2 == 0) ? false : true;
+            isReverse = (x1 + y1) % 2 != 0;
 
             board = new int[width][];
             for (int k = 0; k < width; k++)
@@ -430,11 +430,11 @@ public class EditGenerator
         bool down = false;
         if (!isReverse)
         {
-            down = (point.x + point.y) % 2 == 0 ? true : false;
+            down = (point.x + point.y) % 2 == 0;
         }
         else
         {
-            down = (point.x + point.y) % 2 == 0 ? false : true;
+            down = (point.x + point.y) % 2 != 0;
         }
 
         if (!down && point.y + 1 < copyBoard[point.x].Length)
@@ -689,7 +689,7 @@ public class EditGenerator
             visited[i] = new bool[height];
             for (int j = 0; j < height; j++)
             {
-                visited[i][j] = (_copyBoard[i][j] == 0) ? true : false;
+                visited[i][j] = _copyBoard[i][j] == 0;
             }
         }
 
@@ -893,8 +893,7 @@ public class EditGenerator
             result[i].num = i;
         }
 
-        string final1 = JsonWriter.Serialize(result);
-        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", final1);
+        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", JsonWriter.Serialize(result));
     }
 
     public void Delete(string _packageName, int index)
@@ -918,8 +917,7 @@ public class EditGenerator
             result[i].num = i;
         }
 
-        string final1 = JsonWriter.Serialize(result);
-        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", final1);
+        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", JsonWriter.Serialize(result));
     }
 
     public void ShuppleIndex(string _packageName,int index)
@@ -945,8 +943,7 @@ public class EditGenerator
             levels[index].rotateIndex = _rotateIndexes.ToArray();
         }
 
-        string final1 = JsonWriter.Serialize(levels);
-        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", final1);
+        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", JsonWriter.Serialize(levels));
     }
 
     private void Save(int index)
@@ -981,8 +978,7 @@ public class EditGenerator
             levels[i].num = i;
         }
 
-        string final1 = JsonWriter.Serialize(levels);
-        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", final1);
+        File.WriteAllText("Assets/Data/text/" + packageName + "_package.txt", JsonWriter.Serialize(levels));
     }
 
     public void Overlap(string _packageName)
@@ -1080,14 +1076,12 @@ public class EditGenerator
             levels[i].num = i;
         }
 
-        string final1 = JsonWriter.Serialize(levels);
-        File.WriteAllText("Assets/Data/text/" + _packageName + "_package.txt", final1);
+        File.WriteAllText("Assets/Data/text/" + _packageName + "_package.txt", JsonWriter.Serialize(levels));
     }
 
     private Level ConvertData()
     {
         Level result = new Level();
-        int _blockCount = blockCount;
         result.level = ConvertLevel();
         result.hinder = ConvertHinder();
         result.width = width;
@@ -1116,7 +1110,6 @@ public class EditGenerator
             result.rotateIndex = _rotateIndexes.ToArray();
         }
 
-        blockCount = _blockCount;
         return result;
     }
 
@@ -1176,7 +1169,7 @@ public class EditGenerator
             pieces[k] = new byte[source.Count];
             for (int j = 0; j < source.Count; j++)
             {
-                pieces[k][j] = (byte)((byte)source[j].x + ((byte)source[j].y * width));
+                pieces[k][j] = (byte)(source[j].x + source[j].y * width);
             }
         }
 
@@ -1199,7 +1192,7 @@ public class EditGenerator
                 pieces[k] = new byte[source.Count];
                 for (int j = 0; j < source.Count; j++)
                 {
-                    pieces[k][j] = (byte)((byte)source[j].x + ((byte)source[j].y * width));
+                    pieces[k][j] = (byte)(source[j].x + source[j].y * width);
                 }
             }
         }

@@ -174,7 +174,7 @@ public class QuestCompletePopupHandler : MonoBehaviour, IPopupWnd {
 		yield return new WaitForSeconds(0.4f);
 		HOTween.To(gift.transform, 0.2f, new TweenParms().Prop("localScale", new Vector3(1.2f, 1.2f, 1.2f)).Ease(EaseType.EaseInBack));
 		// A new particle instance each time, placed at particleRoot's origin.
-		GameObject p = Instantiate(particle) as GameObject;
+		GameObject p = Instantiate(particle);
 		p.transform.parent = particleRoot.gameObject.transform;
 		p.transform.localPosition = Vector3.zero;
 		p.GetComponent<ParticleEmitter>().emit = true;

@@ -74,7 +74,7 @@ public class TriangleCoordinate : BlockCoordinate {
 	}
 	
 	public Vector3 PuzzleToWorld(Point point){
-		return PuzzleToWorld((float)point.x, (float)point.y);
+		return PuzzleToWorld(point.x, point.y);
 	}
 	
 	public Vector3 PuzzleToWorld(float x, float y){

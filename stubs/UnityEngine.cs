@@ -53,14 +53,14 @@ namespace UnityEngine
             }
         }
 
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject copy = ((GameObject)original).Clone();
+            GameObject copy = (original as GameObject).Clone();
             if (copy.activeInHierarchy)
             {
                 copy.Propagate(true);
             }
-            return copy;
+            return copy as T;
         }
     }
 
